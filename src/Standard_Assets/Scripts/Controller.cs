@@ -83,7 +83,7 @@ public class Controller : MonoBehaviour {
 				fish.GetComponent<Collider2D>().enabled = false;
 				fish.GetComponent<Rigidbody2D>().AddForce(new Vector2(0, forceUp));
 
-				if(chunksComplete == levelChunks[level])	{
+				if(chunksComplete == levelChunks[Math.Min(level, 99)])	{
 					StartCoroutine(((Fish)fish.GetComponent(typeof(Fish))).Jump(true));
 				} else {
 					StartCoroutine(((Fish)fish.GetComponent(typeof(Fish))).Jump(false));
@@ -261,7 +261,7 @@ public class Controller : MonoBehaviour {
 				chunksComplete += 1;
 			}
 		
-		while(barController.transform.localScale.x < (chunksComplete / (levelChunks[level] + 1)))
+		while(barController.transform.localScale.x < (chunksComplete / (levelChunks[Math.Min(level, 99)] + 1)))
 		{
 			barController.transform.localScale = new Vector3(barController.transform.localScale.x + 0.01f, barController.transform.localScale.y, barController.transform.localScale.z);
 			yield return null;
@@ -274,7 +274,7 @@ public class Controller : MonoBehaviour {
 			dead = true;
 			resultsUI.active = true;
 			resultsFail.active = true;
-			progressText.text = (Boo.Lang.Runtime.RuntimeServices.op_Addition((chunksComplete / levelChunks[level] * 100).ToString("F0"), "% COMPLETE"));
+			progressText.text = (Boo.Lang.Runtime.RuntimeServices.op_Addition((chunksComplete / levelChunks[Math.Min(level, 99)] * 100).ToString("F0"), "% COMPLETE"));
 		}
 	}
 
