@@ -116,13 +116,9 @@ namespace UnityEngine {
 		}
 
 		public T GetComponent<T>() where T : Component {
-			return (T)GetComponent(typeof(T));
-		}
-
-		public Component GetComponent(Type type) {
 			foreach(Component c in components) {
-				if(type.IsInstanceOfType(c)) {
-					return c;
+				if(c is T t) {
+					return t;
 				}
 			}
 			return null;
@@ -144,10 +140,6 @@ namespace UnityEngine {
 
 		public T GetComponent<T>() where T : Component {
 			return gameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type type) {
-			return gameObject.GetComponent(type);
 		}
 	}
 

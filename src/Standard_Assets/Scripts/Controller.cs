@@ -84,9 +84,9 @@ public class Controller : MonoBehaviour {
 				fish.GetComponent<Rigidbody2D>().AddForce(new Vector2(0, forceUp));
 
 				if(chunksComplete == levelChunks[Math.Min(level, 99)])	{
-					StartCoroutine(((Fish)fish.GetComponent(typeof(Fish))).Jump(true));
+					StartCoroutine(fish.GetComponent<Fish>().Jump(true));
 				} else {
-					StartCoroutine(((Fish)fish.GetComponent(typeof(Fish))).Jump(false));
+					StartCoroutine(fish.GetComponent<Fish>().Jump(false));
 				}
 			}
 
@@ -105,8 +105,8 @@ public class Controller : MonoBehaviour {
 		fish.GetComponent<Animator>().Play("FishFloat2", 0, 0);
 
 		readyToThrow = true;
-		((Cup)newCup.GetComponent(typeof(Cup))).speed = ((Cup)newCup.GetComponent(typeof(Cup))).setSpeed;
-		((Cup)newCup.GetComponent(typeof(Cup))).Move(false);
+		newCup.GetComponent<Cup>().speed = newCup.GetComponent<Cup>().setSpeed;
+		newCup.GetComponent<Cup>().Move(false);
 		iTween.MoveTo(Camera.main.gameObject, iTween.Hash("y", newCup.transform.position.y + camFudge, "time", 0.5f, "easetype", iTween.EaseType.easeInOutSine));
 	}
 
@@ -142,23 +142,23 @@ public class Controller : MonoBehaviour {
 				if(cupMove == true) {
 					//move cup or jellyfish or hanger
 					if(i > 0) {
-						((Cup)((Chunks)newChunk.GetComponent(typeof(Chunks))).cup.GetComponent(typeof(Cup))).speed = ((Cup)((Chunks)newChunk.GetComponent(typeof(Chunks))).cup.GetComponent(typeof(Cup))).setSpeed / 3;
-						((Cup)((Chunks)newChunk.GetComponent(typeof(Chunks))).cup.GetComponent(typeof(Cup))).Move(true);
+						newChunk.GetComponent<Chunks>().cup.GetComponent<Cup>().speed = newChunk.GetComponent<Chunks>().cup.GetComponent<Cup>().setSpeed / 3;
+						newChunk.GetComponent<Chunks>().cup.GetComponent<Cup>().Move(true);
 					}
 					cupMove = false;
 				}
 
 				if(doubleJump == true) {
-						((Cup)((Chunks)newChunk.GetComponent(typeof(Chunks))).cup.GetComponent(typeof(Cup))).doubleJump = true;
+						newChunk.GetComponent<Chunks>().cup.GetComponent<Cup>().doubleJump = true;
 						chunkSpawner.transform.position = new Vector3(chunkSpawner.transform.position.x, chunkSpawner.transform.position.y + (spawnMove * 0.75f), chunkSpawner.transform.position.z);
 						doubleJump = false;
 				}
 				chunkSpawner.transform.position = new Vector3(chunkSpawner.transform.position.x, chunkSpawner.transform.position.y + spawnMove, chunkSpawner.transform.position.z);
-				((Chunks)newChunk.GetComponent(typeof(Chunks))).SetNumber(levelChunks[difIndex] - i);
+				newChunk.GetComponent<Chunks>().SetNumber(levelChunks[difIndex] - i);
 				if(i == 0) {
-					((Chunks)newChunk.GetComponent(typeof(Chunks))).startPiece = true;
+					newChunk.GetComponent<Chunks>().startPiece = true;
 				}
-				((Chunks)newChunk.GetComponent(typeof(Chunks))).numbering.text = (levelChunks[difIndex] - i).ToString();
+				newChunk.GetComponent<Chunks>().numbering.text = (levelChunks[difIndex] - i).ToString();
 			}
 		} else if(levelDifficulty[difIndex] == 1) {
 			for(int i = 0; i < levelChunks[difIndex]; i ++) {
@@ -182,22 +182,22 @@ public class Controller : MonoBehaviour {
 			if(cupMove == true) {
 					//move cup or jellyfish or hanger
 					if(i > 0) {
-						((Cup)((Chunks)newChunk.GetComponent(typeof(Chunks))).cup.GetComponent(typeof(Cup))).speed = ((Cup)((Chunks)newChunk.GetComponent(typeof(Chunks))).cup.GetComponent(typeof(Cup))).setSpeed / 3;
-						((Cup)((Chunks)newChunk.GetComponent(typeof(Chunks))).cup.GetComponent(typeof(Cup))).Move(true);
+						newChunk.GetComponent<Chunks>().cup.GetComponent<Cup>().speed = newChunk.GetComponent<Chunks>().cup.GetComponent<Cup>().setSpeed / 3;
+						newChunk.GetComponent<Chunks>().cup.GetComponent<Cup>().Move(true);
 					}
 					cupMove = false;
 				}
 
 				if(doubleJump == true) {
-						((Cup)((Chunks)newChunk.GetComponent(typeof(Chunks))).cup.GetComponent(typeof(Cup))).doubleJump = true;
+						newChunk.GetComponent<Chunks>().cup.GetComponent<Cup>().doubleJump = true;
 						chunkSpawner.transform.position = new Vector3(chunkSpawner.transform.position.x, chunkSpawner.transform.position.y + (spawnMove * 0.75f), chunkSpawner.transform.position.z);
 						doubleJump = false;
 				}
 			chunkSpawner.transform.position = new Vector3(chunkSpawner.transform.position.x, chunkSpawner.transform.position.y + spawnMove, chunkSpawner.transform.position.z);
 
-			((Chunks)newChunk.GetComponent(typeof(Chunks))).SetNumber(levelChunks[difIndex] - i);
+			newChunk.GetComponent<Chunks>().SetNumber(levelChunks[difIndex] - i);
 			if(i == 0) {
-				((Chunks)newChunk.GetComponent(typeof(Chunks))).startPiece = true;
+				newChunk.GetComponent<Chunks>().startPiece = true;
 			}
 
 		}
@@ -222,7 +222,7 @@ public class Controller : MonoBehaviour {
 			newChunk.transform.position = chunkSpawner.transform.position;
 
 			if(doubleJump == true) {
-					((Cup)((Chunks)newChunk.GetComponent(typeof(Chunks))).cup.GetComponent(typeof(Cup))).doubleJump = true;
+					newChunk.GetComponent<Chunks>().cup.GetComponent<Cup>().doubleJump = true;
 					chunkSpawner.transform.position = new Vector3(chunkSpawner.transform.position.x, chunkSpawner.transform.position.y + (spawnMove * 0.75f), chunkSpawner.transform.position.z);
 					doubleJump = false;
 			}
@@ -230,16 +230,16 @@ public class Controller : MonoBehaviour {
 			if(cupMove == true) {
 					//move cup or jellyfish or hanger
 					if(i > 0) {
-						((Cup)((Chunks)newChunk.GetComponent(typeof(Chunks))).cup.GetComponent(typeof(Cup))).speed = ((Cup)((Chunks)newChunk.GetComponent(typeof(Chunks))).cup.GetComponent(typeof(Cup))).setSpeed / 3;
-						((Cup)((Chunks)newChunk.GetComponent(typeof(Chunks))).cup.GetComponent(typeof(Cup))).Move(true);
+						newChunk.GetComponent<Chunks>().cup.GetComponent<Cup>().speed = newChunk.GetComponent<Chunks>().cup.GetComponent<Cup>().setSpeed / 3;
+						newChunk.GetComponent<Chunks>().cup.GetComponent<Cup>().Move(true);
 					}
 					cupMove = false;
 				}
 			chunkSpawner.transform.position = new Vector3(chunkSpawner.transform.position.x, chunkSpawner.transform.position.y + spawnMove, chunkSpawner.transform.position.z);
 
-			((Chunks)newChunk.GetComponent(typeof(Chunks))).SetNumber(levelChunks[difIndex] - i);
+			newChunk.GetComponent<Chunks>().SetNumber(levelChunks[difIndex] - i);
 			if(i == 0) {
-				((Chunks)newChunk.GetComponent(typeof(Chunks))).startPiece = true;
+				newChunk.GetComponent<Chunks>().startPiece = true;
 			}
 
 		

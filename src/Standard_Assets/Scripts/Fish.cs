@@ -22,7 +22,7 @@ public class Fish : MonoBehaviour {
 	// Use this for initialization
 	public virtual void Awake () {
 		fishNumber = PlayerPrefs.GetInt("fishNumber");
-		((SpriteRenderer)((Transform)transform.GetChild(0)).GetComponent(typeof(SpriteRenderer))).sprite = fishSprites[fishNumber];
+		transform.GetChild(0).GetComponent<SpriteRenderer>().sprite = fishSprites[fishNumber];
 	}
 
 	public virtual void Start () {
@@ -34,10 +34,10 @@ public class Fish : MonoBehaviour {
 		if(jumping) {
 			if(GetComponent<Rigidbody2D>().velocity.y < 0 && !setTurn) {
 				if(window) {
-					((SpriteRenderer)((Transform)transform.GetChild(0)).GetComponent(typeof(SpriteRenderer))).sortingOrder = -4;
+					transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder = -4;
 				}
 				setTurn = true;
-				((Collider2D)GetComponent(typeof(Collider2D))).enabled = true;
+				GetComponent<Collider2D>().enabled = true;
 				iTween.RotateTo(gameObject, iTween.Hash("z", 90, "time", 0.4f, "easetype", iTween.EaseType.easeOutSine));
 			}
 		}
@@ -45,15 +45,15 @@ public class Fish : MonoBehaviour {
 
 	public virtual IEnumerator OnTriggerEnter2D(Collider2D other) {
 		if(other.tag == "Death") {
-			((Controller)controller.GetComponent(typeof(Controller))).Death();
+			controller.GetComponent<Controller>().Death();
 		}
 
 		if(other.tag == "Cup") {
-			((Cup)((Transform)other.transform.parent).GetComponent(typeof(Cup))).speed = 0;
-			if(((Cup)((Transform)other.transform.parent).GetComponent(typeof(Cup))).doubleJump) {
-				((Controller)controller.GetComponent(typeof(Controller))).forceUp = ((Controller)controller.GetComponent(typeof(Controller))).forceUpDouble;
+			other.transform.parent.GetComponent<Cup>().speed = 0;
+			if(other.transform.parent.GetComponent<Cup>().doubleJump) {
+				controller.GetComponent<Controller>().forceUp = controller.GetComponent<Controller>().forceUpDouble;
 			} else {
-				((Controller)controller.GetComponent(typeof(Controller))).forceUp = ((Controller)controller.GetComponent(typeof(Controller))).forceUpStandard;
+				controller.GetComponent<Controller>().forceUp = controller.GetComponent<Controller>().forceUpStandard;
 			}
 			GameObject newVFX = Instantiate(VFXSplash, null, false);
 			newVFX.transform.position = transform.position;
@@ -64,12 +64,12 @@ public class Fish : MonoBehaviour {
 			transform.parent = other.transform;
 			myCup = other.gameObject;
 			bool isPrevious = false;
-			if(((Cup)((Transform)other.transform.parent).gameObject.GetComponent(typeof(Cup))).hasBeenIn) {
+			if(other.transform.parent.gameObject.GetComponent<Cup>().hasBeenIn) {
 				isPrevious = true;
 			}
-			StartCoroutine(((Controller)controller.GetComponent(typeof(Controller))).UpdateBar(isPrevious));
+			StartCoroutine(controller.GetComponent<Controller>().UpdateBar(isPrevious));
 			yield return new WaitForSeconds(0.4f);
-			((Controller)controller.GetComponent(typeof(Controller))).NextRound(((Transform)other.transform.parent).gameObject);
+			controller.GetComponent<Controller>().NextRound(other.transform.parent.gameObject);
 		}
 	}
 
@@ -79,8 +79,8 @@ public class Fish : MonoBehaviour {
 			newVFX.transform.position = transform.position;
 			newVFX.transform.position = new Vector3(newVFX.transform.position.x, newVFX.transform.position.y + 1, newVFX.transform.position.z);
 			win = true;
-			StartCoroutine(((Controller)controller.GetComponent(typeof(Controller))).UpdateBar(false));
-			StartCoroutine(((Controller)controller.GetComponent(typeof(Controller))).Win());
+			StartCoroutine(controller.GetComponent<Controller>().UpdateBar(false));
+			StartCoroutine(controller.GetComponent<Controller>().Win());
 			transform.GetChild(0).gameObject.active = false;
 		} else {
 			if(!win) {

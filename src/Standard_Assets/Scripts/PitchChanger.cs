@@ -10,7 +10,7 @@ public class PitchChanger : MonoBehaviour {
 	}
 
 	public virtual void Start () {
-				((AudioSource)GetComponent(typeof(AudioSource))).pitch = UnityEngine.Random.Range(0.7f, 1.3f);
+				GetComponent<AudioSource>().pitch = UnityEngine.Random.Range(0.7f, 1.3f);
 	}
 	
 	// Update is called once per frame
