@@ -111,13 +111,12 @@ public class Controller : MonoBehaviour {
 	}
 
 	public virtual void LoadLevel() {
-		bool yup = true;
 		int difIndex = level;
 		if(difIndex > 99) {
 			difIndex = 99;
 		}
 		
-		if(levelIsDark[difIndex] == yup) {
+		if(levelIsDark[difIndex]) {
 			fishBlur.active = true;
 		}
 
@@ -129,7 +128,7 @@ public class Controller : MonoBehaviour {
 					cupMove = true;
 				}
 
-				if(fishBlur.active == yup) {
+				if(fishBlur.active) {
 					r = 0;
 				}
 
@@ -169,7 +168,7 @@ public class Controller : MonoBehaviour {
 				cupMove = true;
 			}
 
-			if(fishBlur.active == yup) {
+			if(fishBlur.active) {
 				r = 0;
 			}
 
@@ -205,7 +204,7 @@ public class Controller : MonoBehaviour {
 			for(int i = 0; i < levelChunks[difIndex]; i ++) {
 
 			int r = UnityEngine.Random.Range(0,100);
-			if(fishBlur.active == yup) {
+			if(fishBlur.active) {
 				r = 0;
 			}
 
@@ -298,8 +297,7 @@ public class Controller : MonoBehaviour {
 	}
 
 	public virtual void Mute() {
-		bool yup = true;
-		if(AudioListener.pause == yup) {
+		if(AudioListener.pause) {
 			AudioListener.pause = false;
 			mute = 0;
 			PlayerPrefs.SetInt("mute", 0);
