@@ -273,7 +273,7 @@ public class Controller : MonoBehaviour {
 			dead = true;
 			resultsUI.active = true;
 			resultsFail.active = true;
-			progressText.text = (Boo.Lang.Runtime.RuntimeServices.op_Addition((chunksComplete / levelChunks[Math.Min(level, 99)] * 100).ToString("F0"), "% COMPLETE"));
+			progressText.text = (chunksComplete / levelChunks[Math.Min(level, 99)] * 100).ToString("F0") + "% COMPLETE";
 		}
 	}
 
