@@ -477,11 +477,9 @@ namespace UnityEngine {
 		}
 	}
 
+	// No animation runs here: playing a state changes nothing that the scripts read.
 	public class Animator : Component {
-		public string state;
-
 		public void Play(string stateName, int layer, float normalizedTime) {
-			state = stateName;
 		}
 	}
 
